@@ -18,6 +18,7 @@ namespace ElleLia.VF.Trade.Logic
     {
         private IInventoryObjectManager _inventoryManager;
         public IInventoryObjectManager Inventory => _inventoryManager;
+        internal TraderAssortmentConfigSO AssortmentConfig => _assortmentConfig;
         private IEquipmentObjectManager _equipmentManager;
 
         private TraderAssortmentConfigSO _assortmentConfig;
@@ -94,11 +95,13 @@ namespace ElleLia.VF.Trade.Logic
             if (_inventoryManager == null)
                 return;
 
+            _inventoryManager.OnRemoveItems -= InventoryRemoveItemsHandler;
             foreach (ItemStack stack in _inventoryManager.GetAllStacks())
             {
                 if (!_equipmentManager.IsEquipped(stack))
                     _inventoryManager.Remove(stack);
             }
+            _inventoryManager.OnRemoveItems += InventoryRemoveItemsHandler;
 
             foreach (ItemStack stack in _sharedLimitedItems.Items)
             {

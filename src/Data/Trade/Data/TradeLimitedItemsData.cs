@@ -33,7 +33,8 @@ namespace ElleLia.VF.Trade.Data
                     if (result != LoadResult.SUCCESS)
                         return;
 
-                    while (!ItemStack.IsLoadedSuccessfully(p_register, itemsDatabase, out ItemStack data))
+                    Items.Clear();
+                    while (ItemStack.IsLoadedSuccessfully(p_register, itemsDatabase, out ItemStack data))
                         Items.Add(data);
                 }
             );

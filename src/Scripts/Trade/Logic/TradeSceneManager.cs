@@ -151,7 +151,7 @@ namespace ElleLia.VF.Trade.Logic
         public float GetSellValuesModifier()
         {
             float sellValuesModifier = OnGetSellValuesModifier?.InvokeAllMembers() ?? 1f;
-            return (1f + sellValuesModifier) * _config.BuyMultiplier;
+            return (1f + sellValuesModifier) * _config.SellMultiplier;
         }
         
         public void AddTrader(TraderObjectManager p_trader)
@@ -283,6 +283,8 @@ namespace ElleLia.VF.Trade.Logic
                 trader.UpdateLockedItems(_itemsLockedForTrade);
                 trader.RefreshAssortment();
             }
+
+            RefreshTradersAssortments?.Invoke();
         }
 
         internal void AddBoatTrail(BoatTrail p_boatTrail)

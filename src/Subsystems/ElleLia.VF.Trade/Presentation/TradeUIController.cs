@@ -190,7 +190,7 @@ namespace ElleLia.VF.Trade.Presentation
             _playerCart.OnMoveItem += p_itemStack =>
             {
                 _audioData.MoveButtonSFX?.Post(_currentCamera.gameObject);
-                _playerInventory.AddItem(p_itemStack, showUi: false);
+                _playerInventory.AddItem(p_itemStack, p_useBuyModifiers: false);
                 UpdateSummary();
             };
             _traderCart.Initialize();
@@ -241,6 +241,7 @@ namespace ElleLia.VF.Trade.Presentation
             _inputSceneManager.UiInputLayout.TradeEqualize.OnPerformed -= InputEqualizeHandler;
 
             _messageBox.Close();
+            _amountBox.Close();
         }
 
         #endregion Inputs

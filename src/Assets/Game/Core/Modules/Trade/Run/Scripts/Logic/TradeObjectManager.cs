@@ -37,11 +37,13 @@ namespace ElleLia.VF.Trade.Logic
 		// API
 		public void StartTrade(ITraderObjectManager p_traderManager)
 		{
+			_currentTraderManager = p_traderManager;
 			OnTradeStarted?.Invoke(p_traderManager);
 		}
 
 		public void EndTrade(ITraderObjectManager p_traderManager)
 		{
+			_currentTraderManager = null;
 			OnTradeEnded?.Invoke(p_traderManager);
 		}
 

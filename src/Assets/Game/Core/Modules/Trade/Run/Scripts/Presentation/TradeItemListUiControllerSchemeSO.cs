@@ -13,7 +13,7 @@ namespace ElleLia.VF.Trade.Presentation
 
 		public override PanelController CreatePanelController(ref PanelControllerBaseData p_baseData)
 		{
-			return new TradeItemListUiController(ref p_baseData, _data);
+			return new TradePresentation.TradeItemListUiController(ref p_baseData, _data);
 		}
 	}
 }

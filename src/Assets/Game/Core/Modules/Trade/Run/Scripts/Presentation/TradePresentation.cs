@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 namespace ElleLia.VF.Trade.Presentation
 {
-	internal class TradePresentation
+	internal partial class TradePresentation
 	{
 		internal class Cart
 		{
