@@ -43,7 +43,16 @@ namespace ElleLia.VF.Trade.Example
             var host = new Host(Console.Out);
             Console.WriteLine("Trade scene loaded. Type 'help' for the commands.");
             for (string line = Console.ReadLine(); line != null; line = Console.ReadLine())
-                host.Execute(line);
+            {
+                try
+                {
+                    host.Execute(line);
+                }
+                catch (Exception exception) when (exception is FormatException || exception is KeyNotFoundException)
+                {
+                    Console.WriteLine($"Unknown command: {line.Trim()}");
+                }
+            }
         }
 
         public void Execute(string p_line)
