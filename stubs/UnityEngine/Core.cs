@@ -93,7 +93,6 @@ namespace UnityEngine
     {
         public static int Min(int p_a, int p_b) => Math.Min(p_a, p_b);
         public static float Min(float p_a, float p_b) => Math.Min(p_a, p_b);
-        public static int Max(int p_a, int p_b) => Math.Max(p_a, p_b);
         public static int Abs(int p_value) => Math.Abs(p_value);
         public static int FloorToInt(float p_value) => (int)Math.Floor(p_value);
         public static int CeilToInt(float p_value) => (int)Math.Ceiling(p_value);
@@ -102,9 +101,8 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random _random = new();
+        private static readonly System.Random _random = new();
 
-        public static void InitState(int p_seed) => _random = new System.Random(p_seed);
         public static float Range(float p_min, float p_max) => p_min + (float)_random.NextDouble() * (p_max - p_min);
         public static int Range(int p_min, int p_max) => _random.Next(p_min, p_max);
     }
