@@ -131,12 +131,15 @@ namespace ElleLia.VF.Trade.Tests
             Assert.That(Scene.Get<ElleLia.Core.UI.Logic.UiSceneManager>().GetPanel<HUDPanelController>().IsActive, Is.True);
             Assert.That(Amount(Scene.Player, "Cloak") + Amount(Scene.Player, "Iron"), Is.EqualTo(4));
 
-            Run("talk Greta", "click player Grain", "press Btn_Ok", "press Btn_Exit");
+            Run("talk Greta", "click player Grain", "press Btn_Ok", "click player Iron", "input close");
             Assert.That(Cart(3), Is.Empty);
 
             Run("talk Greta", "click player Grain", "press Btn_Ok");
             Assert.That(Cart(3), Is.EqualTo(new[] { "Grain x1" }));
             Assert.That(Slots(true), Does.Contain("Cloak x1 20").And.Contain("Grain x11 4"));
+
+            Run("press Btn_Exit");
+            Assert.That(Scene.TradePanel.IsActive, Is.False);
         }
 
         [Test]
