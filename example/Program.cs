@@ -135,10 +135,8 @@ namespace ElleLia.VF.Trade.Example
             {
                 button = words[0] switch
                 {
-                    "player" => List(true).Slots.FirstOrDefault(slot => slot.ItemStack.Item.Name == words[1])?.GetComponent<Button>(),
-                    "trader" => List(false).Slots.FirstOrDefault(slot => slot.ItemStack.Item.Name == words[1])?.GetComponent<Button>(),
-                    "player-cart" => CartItems(3).FirstOrDefault(item => item.ItemStack.Item.Name == words[1])?.Button,
-                    "trader-cart" => CartItems(4).FirstOrDefault(item => item.ItemStack.Item.Name == words[1])?.Button,
+                    "player" or "trader" => List(words[0] == "player").Slots.FirstOrDefault(slot => slot.ItemStack.Item.Name == words[1])?.GetComponent<Button>(),
+                    "player-cart" or "trader-cart" => CartItems(words[0] == "player-cart" ? 3 : 4).FirstOrDefault(item => item.ItemStack.Item.Name == words[1])?.Button,
                     _ => null
                 };
             }

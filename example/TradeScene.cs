@@ -188,19 +188,15 @@ namespace ElleLia.VF.Trade.Example
                     .Set("_animationCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f))));
             }
 
-            var harbour = new GameObject("Harbour", typeof(Waypoint));
+            var harbour = Root(new GameObject("Harbour", typeof(Waypoint)));
             harbour.transform.position = new Vector3(10f, 0f, 8f);
             harbour.GetComponent<Waypoint>().Set("_definition", Asset<WaypointDefinitionSO>("Sea Trader Waypoint"));
-            _roots.Add(harbour);
-            SceneManager.ActiveScene.Roots.Add(harbour);
 
             Port = Root("Port", typeof(PortBuildingInstaller)).GetComponent<ObjectContainer>();
             Port.GetComponent<PortBuildingInstaller>().Set("_config", Asset<BuildingConfigSO>("Port Config"));
 
-            var gate = new GameObject("Market Gate", typeof(TradeItemsUnlocker));
+            var gate = Root(new GameObject("Market Gate", typeof(TradeItemsUnlocker)));
             gate.GetComponent<TradeItemsUnlocker>().Set("_itemsToLockAndUnlock", new[] { Items["Spice"] });
-            _roots.Add(gate);
-            SceneManager.ActiveScene.Roots.Add(gate);
         }
 
         private GameObject CreateSeaTraderPrefab()
@@ -236,12 +232,14 @@ namespace ElleLia.VF.Trade.Example
             return new PanelControllerSchemeSO[] { Asset<HUDPanelControllerSchemeSO>("HUD Scheme").Set("_view", hudView), tradeScheme };
         }
 
-        private GameObject Root(string p_name, params Type[] p_components)
+        // An object of the scene with its container.
+        private GameObject Root(string p_name, params Type[] p_components) => Root(new GameObject(p_name, p_components.Prepend(typeof(ObjectContainer)).ToArray()));
+
+        private GameObject Root(GameObject p_root)
         {
-            var root = new GameObject(p_name, p_components.Prepend(typeof(ObjectContainer)).ToArray());
-            _roots.Add(root);
-            SceneManager.ActiveScene.Roots.Add(root);
-            return root;
+            _roots.Add(p_root);
+            SceneManager.ActiveScene.Roots.Add(p_root);
+            return p_root;
         }
 
         private ObjectContainer Trader(GameObject p_object, float p_maxWeight, params (string Item, int Amount)[] p_items)

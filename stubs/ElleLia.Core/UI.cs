@@ -291,12 +291,16 @@ namespace ElleLia.VF.Items.Presentation
 
         private readonly ItemListUIData _data;
         private readonly UiElement _slotsElement;
+        private readonly TextMeshProUGUI _silverText;
+        private readonly TextMeshProUGUI _weightText;
         private readonly Stack<ItemSlot> _pool = new();
 
         protected ItemListUIController(ref PanelControllerBaseData p_baseData, ItemListUIData p_data) : base(ref p_baseData)
         {
             _data = p_data;
             _slotsElement = PanelReferences.PanelElements[0];
+            _silverText = _slotsElement.GetReference<TextMeshProUGUI>("Silver");
+            _weightText = _slotsElement.GetReference<TextMeshProUGUI>("Weight");
         }
 
         public IEnumerable<ItemSlot> Slots => _slotsElement.RuntimeElements.Select(p_element => p_element.GetComponent<ItemSlot>()).Where(p_slot => p_slot.gameObject.activeSelf);
@@ -329,9 +333,9 @@ namespace ElleLia.VF.Items.Presentation
 
         protected void UpdateStackVisibility(Guid p_guid) => _slotsLookup[p_guid].gameObject.SetActive(true);
 
-        protected void UpdateSilver() => _slotsElement.GetReference<TextMeshProUGUI>("Silver").text = GetSilverText();
+        protected void UpdateSilver() => _silverText.text = GetSilverText();
 
-        protected void UpdateWeight() => _slotsElement.GetReference<TextMeshProUGUI>("Weight").text = GetWeightText();
+        protected void UpdateWeight() => _weightText.text = GetWeightText();
 
         protected void UpdateSlotsWithCurrentSorting() =>
             _slotsElement.RuntimeElements.Sort((p_a, p_b) => string.CompareOrdinal(SortKey(p_a), SortKey(p_b)));
