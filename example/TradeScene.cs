@@ -161,7 +161,7 @@ namespace ElleLia.VF.Trade.Example
                 .Set("_boatPre", boat).Set("_seaTradersAssortments", new[] { SeaAssortment })
                 .Set("_traderEnterIcon", new Sprite { name = "Sea Trader Arrived" }).Set("_traderExitIcon", new Sprite { name = "Sea Trader Left" })
                 .Set("_traderEnterEvent", new AK.Wwise.Event("Play_Ship_Bell"));
-            Config = Asset<TradeSceneConfigSO>("Trade Scene Config").Set("_tradeLevelsCount", 2).Set("_sellMultiplier", 0.5f).Set("_buyMultiplier", 1.5f)
+            Config = Asset<TradeSceneConfigSO>("Trade Scene Config").Set("_tradeLevelsCount", 2).Set("_sellMultiplier", 1f).Set("_buyMultiplier", 1.5f)
                 .Set("_seaTradeData", seaTradeData).Set("_traderScheme", seaTraderScheme).Set("_traderAssortments", new[] { VillageAssortment })
                 .Set("_saveRef", new SaveContainerElementRef("trade"));
         }

@@ -150,7 +150,7 @@ namespace ElleLia.VF.Trade.Logic
         
         public float GetSellValuesModifier()
         {
-            float sellValuesModifier = OnGetSellValuesModifier?.InvokeAllMembers() ?? 1f;
+            float sellValuesModifier = OnGetSellValuesModifier?.InvokeAllMembers() ?? 0f;
             return (1f + sellValuesModifier) * _config.SellMultiplier;
         }
         
