@@ -62,7 +62,8 @@ namespace ElleLia.VF.Trade.Tests
         [Test]
         public void Job9_PricesFollowTheModifiersAndMultipliersAndSilverKeepsItsValue()
         {
-            Assert.That(Trade.GetSellValuesModifier(), Is.EqualTo(1f));
+            Scene.Config.Set("_sellMultiplier", 0.5f);
+            Assert.That(Trade.GetSellValuesModifier(), Is.EqualTo(0.5f));
             Trade.OnGetBuyValuesModifier += () => 0.5f;
             Trade.OnGetSellValuesModifier += () => 0.2f;
             Run("talk Greta");
@@ -70,7 +71,7 @@ namespace ElleLia.VF.Trade.Tests
             var traderSword = List(false).GetItemStack(Scene.Items["Sword"]).Item;
             var playerIron = List(true).GetItemStack(Scene.Items["Iron"]).Item;
             Assert.That(traderSword.GetValue(), Is.EqualTo(135));
-            Assert.That(playerIron.GetValue(), Is.EqualTo(12));
+            Assert.That(playerIron.GetValue(), Is.EqualTo(6));
             Assert.That(List(false).GetItemStack(Scene.Items["Silver"]).Item.GetValue(), Is.EqualTo(1));
             Assert.That(List(true).GetItemStack(Scene.Items["Silver"]).Item.GetValue(), Is.EqualTo(1));
         }
