@@ -93,7 +93,7 @@ namespace ElleLia.VF.Trade.Example
             var trade = Scene.TradeManager;
             trade.OnPortBuilt += port => Print("[event] Port built.");
             trade.RefreshTradersAssortments += () => Print("[event] Traders' goods refreshed.");
-            trade.OnTransactionMade += transaction => Print($"[event] Trade made: bought [{Stacks(transaction.BuyItems)}] worth {transaction.ButItemsValue}, sold [{Stacks(transaction.SellItems)}] worth {transaction.SellItemsValue}.");
+            trade.OnTransactionMade += transaction => Print($"[event] Trade made: bought [{Stacks(transaction.BuyItems)}] worth {transaction.BuyItemsValue}, sold [{Stacks(transaction.SellItems)}] worth {transaction.SellItemsValue}.");
             trade.OnSeaTraderDay += () =>
             {
                 Print("[event] Sea trader day.");

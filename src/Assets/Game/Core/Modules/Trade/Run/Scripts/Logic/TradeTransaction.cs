@@ -10,7 +10,7 @@ namespace ElleLia.VF.Trade.Logic
 
 		// Payment
 		public ItemStack[] BuyItems { get; set; }
-		public int ButItemsValue { get; set; }
+		public int BuyItemsValue { get; set; }
 
 		// Selling
 		public ItemStack[] SellItems { get; set; }

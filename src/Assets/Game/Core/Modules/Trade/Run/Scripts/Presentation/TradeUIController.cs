@@ -380,7 +380,7 @@ namespace ElleLia.VF.Trade.Presentation
                 TradeManager = _playerManager,
                 TraderManager = _traderManager,
                 BuyItems = l_traderItemStacks,
-                ButItemsValue = _summary.BuyValue,
+                BuyItemsValue = _summary.BuyValue,
                 SellItems = l_playerItemStacks,
                 SellItemsValue = _summary.SellValue
             };
