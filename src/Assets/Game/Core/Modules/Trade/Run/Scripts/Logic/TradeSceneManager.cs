@@ -294,11 +294,11 @@ namespace ElleLia.VF.Trade.Logic
 
         private void CheckIsSeaTraderDay()
         {
-            WeekDay dateTime = _dateTimeManager.Calendar.Date.WeekDay;
+            WeekDay weekDay = _dateTimeManager.Calendar.Date.WeekDay;
                 
-            if ( _config.SeaTradeData.TradeDays.Contains(dateTime) )
+            if ( _config.SeaTradeData.TradeDays.Contains(weekDay) )
             {
-                Debug.Log($"(Trade) Today [{dateTime}] is trade day!");
+                Debug.Log($"(Trade) Today [{weekDay}] is trade day!");
                 StartSeaTraderDay();
             }
         }

@@ -241,8 +241,8 @@ namespace ElleLia.VF.Trade.Presentation
 					var button = _container.AddRuntimeElement();
 					button.GetComponentInChildren<TextMeshProUGUI>().text = p_options[i];
 
-					void ButtonClcickHandler() => ButtonClickedHandler(buttonIndex);
-					button.GetComponent<Button>().onClick.AddListener(ButtonClcickHandler);
+					void ButtonClickHandler() => ButtonClickedHandler(buttonIndex);
+					button.GetComponent<Button>().onClick.AddListener(ButtonClickHandler);
 					button.gameObject.SetActive(true);
 				}
 
