@@ -375,7 +375,7 @@ namespace ElleLia.VF.Trade.Logic
             
             foreach (TradeLimitedItemsData data in _sharedLimitedItemsData)
             {
-                Guid register = p_register.CreateRuntimeRegister("af8abb01-ab39-43a5-925e-cbef985e8d20");
+                Guid register = p_register.CreateRuntimeRegister(TradeLimitedItemsData.SAVE_REGISTER_ID);
                 assortmentIDToGuid[data.Assortment.ElementID] = register;
                 TradeLimitedItemsData currentData = data;
                 p_register.SubscribeRuntimeRegisterSaveCallback(register, register => currentData.Save(register, Container));
