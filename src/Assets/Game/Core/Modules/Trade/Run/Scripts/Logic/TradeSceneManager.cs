@@ -377,8 +377,7 @@ namespace ElleLia.VF.Trade.Logic
             {
                 Guid register = p_register.CreateRuntimeRegister(TradeLimitedItemsData.SAVE_REGISTER_ID);
                 assortmentIDToGuid[data.Assortment.ElementID] = register;
-                TradeLimitedItemsData currentData = data;
-                p_register.SubscribeRuntimeRegisterSaveCallback(register, register => currentData.Save(register, Container));
+                p_register.SubscribeRuntimeRegisterSaveCallback(register, register => data.Save(register, Container));
             }
             
             p_register.SetValue((uint) SaveKeyTrade.IS_PORT_BUILD, _isPortBuilt, true);

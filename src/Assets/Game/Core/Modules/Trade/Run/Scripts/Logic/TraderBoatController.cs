@@ -40,9 +40,7 @@ namespace ElleLia.VF.Trade.Logic
         {
             OnTraversed = null;
             _traverseTrail = p_trail;
-            bool active = _traverseTrail != null;
-
-            _gameObject.SetActive(active);
+            _gameObject.SetActive(_traverseTrail != null);
 
             _traverseStartDay = _dateTimeSceneManager.Calendar.Date.DayOfMonthNumber;
             _traverseStartTime = _dateTimeSceneManager.Day.Time.GetTotalMinutes();

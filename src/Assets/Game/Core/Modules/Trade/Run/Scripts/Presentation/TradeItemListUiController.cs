@@ -115,19 +115,15 @@ namespace ElleLia.VF.Trade.Presentation
 
             private ItemStack SplitItemStack(ItemStack p_originStack, int p_desireAmount)
             {
-                ItemStack newKey = new ItemStack(p_originStack)
+                return new ItemStack(p_originStack)
                 {
                     Amount = p_desireAmount
                 };
-
-                return newKey;
             }
 
             public void MoveItem(ItemStack p_itemStack, int p_amount)
             {
-                ItemStack newKey = SplitItemStack(p_itemStack, p_amount);
-
-                MoveItem(newKey, p_itemStack);
+                MoveItem(SplitItemStack(p_itemStack, p_amount), p_itemStack);
             }
 
             public void MoveItem(ItemStack p_itemStack, ItemStack p_originStack = null, bool p_forced = false)
@@ -257,9 +253,7 @@ namespace ElleLia.VF.Trade.Presentation
 
             public ItemStack GetItemStack(ItemSchemeSO p_itemScheme)
             {
-                uint p_searchId = p_itemScheme.ElementID.Value;
-
-                return GetItemStack(p_searchId);
+                return GetItemStack(p_itemScheme.ElementID.Value);
             }
 
             private ItemStack GetItemStack(uint p_searchId)
